@@ -1,0 +1,15 @@
+public class UIListItemButton : UIButton
+{
+    UIList m_listControl;
+
+
+    public void SetListControl(UIList control)
+    {
+        m_listControl = control;
+    }
+
+    public void OnListItemClick()
+    {
+        m_listControl.ListButtonClicked(GetText());
+    }
+}
