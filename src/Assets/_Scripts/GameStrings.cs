@@ -23,7 +23,7 @@ public class GameStrings : MonoBehaviour
 	{
 		m_instance = this;
 
-		TextAsset csvText = Resources.Load( GameConstants.C_GAMESTRINGS_PATH + GameConstants.C_GAMESTRINGS_FILE ) as TextAsset;
+		TextAsset csvText = UnityEngine.Resources.Load( GameConstants.C_GAMESTRINGS_PATH + GameConstants.C_GAMESTRINGS_FILE ) as TextAsset;
 		
 		int endTagLength = m_endTag.Length;
 

@@ -77,7 +77,7 @@ public class Level01 : MonoBehaviour, ILevelScript
 		{
 			case 0: // waiting for the player to place the cake
 			{
-				if(player.m_placementMode == PlacementModes.none && unitSystem.m_cakeUnit != null)
+				if(player.m_placementMode == StructurePlacementMode.none && unitSystem.m_cakeUnit != null)
 				{
 					AdvanceTutorialStep();
 				}

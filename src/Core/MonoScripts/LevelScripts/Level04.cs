@@ -49,7 +49,7 @@ public class Level04 : MonoBehaviour, ILevelScript
 		{
 			case 0: // waiting for the player to place the cake
 			{
-				if(player.m_placementMode == PlacementModes.none && unitSystem.m_cakeUnit != null)
+				if(player.m_placementMode == StructurePlacementMode.none && unitSystem.m_cakeUnit != null)
 				{
 					AdvanceTutorialStep();
 				}

@@ -1,0 +1,178 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+// The start: the host's part. It registers the scenes, boots the game system's scene and runs frames, standing in
+// for the screen and the mouse with typed lines, until the game quits or the input ends.
+public static class Program
+{
+	const float C_FRAME = 1f / 30f;
+
+	public static int Main(string[] args)
+	{
+		RunMode runMode = RunMode.standalone;
+		int modeIndex = Array.IndexOf(args, "--run-mode");
+		if (modeIndex >= 0 && modeIndex + 1 < args.Length)
+			runMode = Enum.Parse<RunMode>(args[modeIndex + 1]);
+
+		// As a Unity player, the game runs in its own folder.
+		Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+		Scenes.Register(runMode);
+		SceneManager.LoadScene(GameConstants.C_GAME_SYSTEM_SCENE);
+		Host.Run(0.5f, C_FRAME);
+
+		Console.WriteLine("Run mode " + runMode + ". Type lines:");
+		Console.WriteLine("  Type.Method args...      calls that public method on the first active object of the type");
+		Console.WriteLine("  Type[name].Method args   ... on the active object of the type with that name");
+		Console.WriteLine("  run <seconds>            runs the game for that long");
+		Console.WriteLine("  screen                   prints the visible panels, their labels and the level");
+		Console.WriteLine("The mouse on the level's grid: Player.HoverCell x y, Player.ClickCell x y, Player.CancelPlacement");
+		Console.WriteLine(Screen());
+
+		string line;
+		while (!Application.quitRequested && (line = Console.ReadLine()) != null)
+		{
+			string scene = SceneManager.GetActiveScene().name;
+			Console.WriteLine("> " + line);
+			Console.WriteLine(Execute(line.Trim()));
+			if (SceneManager.GetActiveScene().name != scene)
+				Console.WriteLine(Screen());
+		}
+		return 0;
+	}
+
+	public static string Execute(string line)
+	{
+		string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+		if (words.Length == 0)
+			return string.Empty;
+		try
+		{
+			if (words[0] == "run")
+			{
+				Host.Run(float.Parse(words[1], CultureInfo.InvariantCulture), C_FRAME);
+				return "ran " + words[1] + "s";
+			}
+			if (words[0] == "screen")
+				return Screen();
+
+			string result = Call(words[0], words.Skip(1).ToArray());
+			Host.Run(C_FRAME * 2, C_FRAME);
+			return result;
+		}
+		catch (Exception e)
+		{
+			return "error: " + (e is TargetInvocationException ? e.InnerException : e).Message;
+		}
+	}
+
+	// Type.Method or Type[name].Method with its arguments.
+	static string Call(string target, string[] args)
+	{
+		int dot = target.LastIndexOf('.');
+		string typeName = target.Substring(0, dot);
+		string objectName = null;
+		int bracket = typeName.IndexOf('[');
+		if (bracket >= 0)
+		{
+			objectName = typeName.Substring(bracket + 1, typeName.Length - bracket - 2);
+			typeName = typeName.Substring(0, bracket);
+		}
+
+		Type type = typeof(GameSystem).Assembly.GetType(typeName) ?? throw new Exception("no type " + typeName);
+		MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+			.FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == args.Length) ?? throw new Exception("no method " + target);
+
+		object instance = null;
+		if (!method.IsStatic)
+		{
+			instance = UnityEngine.Object.FindObjectsOfType(type).FirstOrDefault(o => objectName == null || o.name == objectName)
+				?? throw new Exception("no active " + typeName + (objectName == null ? string.Empty : " named " + objectName));
+		}
+
+		ParameterInfo[] parameters = method.GetParameters();
+		object[] values = new object[args.Length];
+		for (int i = 0; i < args.Length; i++)
+		{
+			Type parameterType = parameters[i].ParameterType;
+			values[i] = parameterType.IsEnum ? Enum.Parse(parameterType, args[i]) : Convert.ChangeType(args[i], parameterType, CultureInfo.InvariantCulture);
+		}
+
+		object result = method.Invoke(instance, values);
+		return method.ReturnType == typeof(void) ? "ok" : "= " + result;
+	}
+
+	// The visible panels with their labels, then the level: its state and its grid.
+	public static string Screen()
+	{
+		StringBuilder text = new StringBuilder("--- " + SceneManager.GetActiveScene().name + " ---\n");
+		foreach (GameObject root in Host.Roots)
+			Describe(root.transform, 0, text);
+
+		GameSystem gameSystem = GameSystem.Get();
+		Level level = Level.Get();
+		if (gameSystem && gameSystem.m_levelLoaded && level)
+		{
+			Resources stock = Player.Get().m_resources;
+			text.Append("Day " + gameSystem.m_currentDay + "/" + level.m_dayCount + (gameSystem.m_isDay ? " (day)" : " (night)") + ", eggs " + stock.workers + ", flour " + stock.gold + ", spice " + stock.upgradium + ", placing: " + Player.Get().m_placementMode + "\n");
+			UnitSystem units = UnitSystem.Get();
+			for (int y = level.m_gridHeight - 1; y >= 0; y--)
+			{
+				text.Append(y + " ");
+				for (int x = 0; x < level.m_gridWidth; x++)
+					text.Append(Cell(new GridCoords(x, y), level, units));
+				text.Append('\n');
+			}
+			text.Append("  " + string.Concat(Enumerable.Range(0, level.m_gridWidth).Select(x => x % 10)) + "\n");
+			foreach (StructureUnit structure in units.m_activeStructureUnits)
+				text.Append("  " + structure.name.Replace("(Clone)", string.Empty) + " at " + structure.m_gridPosition + ": " + structure.m_state + ", hp " + structure.m_currentHP + "/" + structure.m_maxHP + "\n");
+			foreach (EnemyUnit enemy in units.m_activeEnemyUnits)
+				text.Append("  " + enemy.m_id + " at " + enemy.GetPosition() + ", hp " + enemy.m_currentHP + "\n");
+		}
+		return text.ToString();
+	}
+
+	static char Cell(GridCoords cell, Level level, UnitSystem units)
+	{
+		if (units.m_activeEnemyUnits.Any(e => (int)e.GetPosition().x == cell.x && (int)e.GetPosition().y == cell.y))
+			return 'e';
+		StructureUnit structure = units.StructureAtCell(cell);
+		if (structure)
+			return structure.m_isCake ? 'C' : structure.name[0];
+		if (level.m_spawnPoints.Any(s => s.m_gridPosition == cell))
+			return '>';
+		if (units.m_activeUnits.Any(u => u is BroAntThrowable && ((BroAntThrowable)u).m_gridPosition == cell))
+			return 'r';
+		return '.';
+	}
+
+	static void Describe(Transform transform, int depth, StringBuilder text)
+	{
+		GameObject gameObject = transform.gameObject;
+		if (!gameObject.activeInHierarchy)
+			return;
+
+		UIControl control = gameObject.GetComponent<UIControl>();
+		if (control is UILabel)
+		{
+			string label = ((UILabel)control).GetText();
+			if (!string.IsNullOrEmpty(label))
+				text.Append(new string(' ', depth * 2) + "\"" + label.Replace("\n", " / ") + "\"\n");
+			return;
+		}
+		if (control)
+		{
+			string kind = control is UIButton ? (((UIButton)control).IsEnabled() ? "button " : "disabled button ") : string.Empty;
+			text.Append(new string(' ', depth * 2) + "[" + kind + gameObject.name + "]" + (control.m_tooltipText != string.Empty && control is UIButton ? " tooltip: " + control.m_tooltipText.Replace("\n", " / ") : string.Empty) + "\n");
+			depth++;
+		}
+		foreach (Transform child in transform)
+			Describe(child, depth, text);
+	}
+}

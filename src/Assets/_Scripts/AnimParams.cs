@@ -1,0 +1,6 @@
+// Animator parameter names
+public enum AnimParams
+{
+	NONE,
+	casting
+}

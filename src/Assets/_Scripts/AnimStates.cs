@@ -1,0 +1,6 @@
+// Animator state names
+public enum AnimStates
+{
+	victory,
+	defeat
+}

@@ -1,0 +1,6 @@
+// Animator trigger names
+public enum AnimTriggers
+{
+	fire,
+	rest
+}
