@@ -633,13 +633,17 @@ public static class Scenes
 		level.m_spawnDataFile = UnityEngine.Resources.Load(GameConstants.C_SPAWN_DATA_PATH + levelID) as TextAsset;
 		level.m_endlessSpawnDataFile = UnityEngine.Resources.Load(GameConstants.C_SPAWN_DATA_PATH + levelID + "Endless") as TextAsset;
 		level.m_tutorialLevel = levelID == "Tutorial02";
-		level.m_cameraBounds = new Bounds(new Vector3(6f, 4f, 0f), new Vector3(14f, 10f, 0f));
+		level.m_cameraBounds = new Bounds(new Vector3(6f, 4f, 0f), new Vector3(24f, 14f, 0f));
 
 		GameObject cameraObject = new GameObject("MainCamera");
 		cameraObject.transform.SetParent(root.transform, false);
 		level.m_mainCamera = cameraObject.AddComponent<MainCamera>();
 		level.m_mainCamera.m_camera = cameraObject.AddComponent<Camera>();
 		level.m_mainCamera.m_edgeBuffer = 1f;
+		level.m_mainCamera.m_mouseSpeed = 1f;
+		level.m_mainCamera.m_touchSpeed = 0.02f;
+		level.m_mainCamera.m_5_4_Size = level.m_mainCamera.m_4_3_Size = 6f;
+		level.m_mainCamera.m_16_10_Size = 5.5f;
 		level.m_mainCamera.m_default_Size = level.m_mainCamera.m_16_9_Size = 5f;
 
 		int spawnPoints = levelID == "Level04" ? 2 : 1;

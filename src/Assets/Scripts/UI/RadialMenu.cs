@@ -40,7 +40,7 @@ public class RadialMenu : UIControl
 				continue;
 
 			UIButton button = Instantiate(m_commandButtonPrefab);
-			button.name = commands[i].GetType().Name;
+			button.name = m_commands.Count + ":" + commands[i].GetType().Name;
 			button.transform.SetParent(transform, false);
 			button.SetImage(commands[i].m_icon);
 			button.SetTooltipText(commands[i].GenerateTooltip());
