@@ -86,22 +86,32 @@ public static class Program
 		}
 
 		Type type = typeof(GameSystem).Assembly.GetType(typeName) ?? throw new Exception("no type " + typeName);
-		MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-			.FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == args.Length) ?? throw new Exception("no method " + target);
+		// Of the overloads that take as many arguments, the first that the arguments fit.
+		MethodInfo method = null;
+		object[] values = null;
+		Exception error = new Exception("no method " + target);
+		foreach (MethodInfo candidate in type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
+			.Where(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == args.Length))
+		{
+			try
+			{
+				values = candidate.GetParameters().Select((p, i) => p.ParameterType.IsEnum ? Enum.Parse(p.ParameterType, args[i]) : Convert.ChangeType(args[i], p.ParameterType, CultureInfo.InvariantCulture)).ToArray();
+				method = candidate;
+				break;
+			}
+			catch (Exception e)
+			{
+				error = e;
+			}
+		}
+		if (method == null)
+			throw error;
 
 		object instance = null;
 		if (!method.IsStatic)
 		{
 			instance = UnityEngine.Object.FindObjectsOfType(type).FirstOrDefault(o => objectName == null || o.name == objectName)
 				?? throw new Exception("no active " + typeName + (objectName == null ? string.Empty : " named " + objectName));
-		}
-
-		ParameterInfo[] parameters = method.GetParameters();
-		object[] values = new object[args.Length];
-		for (int i = 0; i < args.Length; i++)
-		{
-			Type parameterType = parameters[i].ParameterType;
-			values[i] = parameterType.IsEnum ? Enum.Parse(parameterType, args[i]) : Convert.ChangeType(args[i], parameterType, CultureInfo.InvariantCulture);
 		}
 
 		object result = method.Invoke(instance, values);

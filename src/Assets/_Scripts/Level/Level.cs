@@ -62,7 +62,8 @@ public class Level : MonoBehaviour
 
 	public void UpdateSpawnPointData(int spawnIndex, List<SpawnNight> spawnNights)
 	{
-		m_spawnPoints[spawnIndex].SetSpawnNights(spawnNights, GameSystem.Get().m_endless);
+		// A copy: the editor's later edits reach the level only when pushed again
+		m_spawnPoints[spawnIndex].SetSpawnNights(spawnNights.ConvertAll(n => n.Copy()), GameSystem.Get().m_endless);
 	}
 
 	public int GoldForDay(int day)
