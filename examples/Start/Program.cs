@@ -86,26 +86,41 @@ public static class Program
 		}
 
 		Type type = typeof(GameSystem).Assembly.GetType(typeName) ?? throw new Exception("no type " + typeName);
+		// The first overload whose parameters the arguments parse as
+		object[] values = null;
 		MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static)
-			.FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == args.Length) ?? throw new Exception("no method " + target);
+			.FirstOrDefault(m => m.Name == target.Substring(dot + 1) && m.GetParameters().Length == args.Length && (values = Arguments(m, args)) != null) ?? throw new Exception("no method " + target);
 
 		object instance = null;
 		if (!method.IsStatic)
 		{
-			instance = UnityEngine.Object.FindObjectsOfType(type).FirstOrDefault(o => objectName == null || o.name == objectName)
-				?? throw new Exception("no active " + typeName + (objectName == null ? string.Empty : " named " + objectName));
-		}
-
-		ParameterInfo[] parameters = method.GetParameters();
-		object[] values = new object[args.Length];
-		for (int i = 0; i < args.Length; i++)
-		{
-			Type parameterType = parameters[i].ParameterType;
-			values[i] = parameterType.IsEnum ? Enum.Parse(parameterType, args[i]) : Convert.ChangeType(args[i], parameterType, CultureInfo.InvariantCulture);
+			// An active object first; else a hidden one, as a button wired to a hidden panel reaches it
+			instance = UnityEngine.Object.FindObjectsOfType(type).Concat(Host.Roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Where(type.IsInstanceOfType))
+				.FirstOrDefault(o => objectName == null || o.name == objectName)
+				?? throw new Exception("no " + typeName + (objectName == null ? string.Empty : " named " + objectName));
 		}
 
 		object result = method.Invoke(instance, values);
 		return method.ReturnType == typeof(void) ? "ok" : "= " + result;
+	}
+
+	static object[] Arguments(MethodInfo method, string[] args)
+	{
+		ParameterInfo[] parameters = method.GetParameters();
+		object[] values = new object[args.Length];
+		try
+		{
+			for (int i = 0; i < args.Length; i++)
+			{
+				Type parameterType = parameters[i].ParameterType;
+				values[i] = parameterType.IsEnum ? Enum.Parse(parameterType, args[i]) : Convert.ChangeType(args[i], parameterType, CultureInfo.InvariantCulture);
+			}
+		}
+		catch (SystemException)
+		{
+			return null;
+		}
+		return values;
 	}
 
 	// The visible panels with their labels, then the level: its state and its grid.
@@ -169,7 +184,9 @@ public static class Program
 		if (control)
 		{
 			string kind = control is UIButton ? (((UIButton)control).IsEnabled() ? "button " : "disabled button ") : string.Empty;
-			text.Append(new string(' ', depth * 2) + "[" + kind + gameObject.name + "]" + (control.m_tooltipText != string.Empty && control is UIButton ? " tooltip: " + control.m_tooltipText.Replace("\n", " / ") : string.Empty) + "\n");
+			string value = control is UISlider ? " " + ((UISlider)control).GetCurrentValueFloat() : control is UICheckbox ? (((UICheckbox)control).GetChecked() ? " on" : " off")
+				: control is UIDropdown ? " " + ((UIDropdown)control).m_dropdown.captionText.text : control is UIImage && ((UIImage)control).m_imageComponent.sprite ? " " + ((UIImage)control).m_imageComponent.sprite.name : string.Empty;
+			text.Append(new string(' ', depth * 2) + "[" + kind + gameObject.name + value + "]" + (control.m_tooltipText != string.Empty && control is UIButton ? " tooltip: " + control.m_tooltipText.Replace("\n", " / ") : string.Empty) + "\n");
 			depth++;
 		}
 		foreach (Transform child in transform)

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.SceneManagement;
@@ -11,6 +12,7 @@ public static class Scenes
 	public const string C_SPLASH = "SplashScreen";
 	public const string C_WORLD_MAP = "WorldMap";
 	public static readonly string[] s_levelIDs = { "Tutorial02", "Level01", "Level04", "Level06", "Level07", "Level08", "BalanceTest" };
+	static readonly string[] s_levelCreeps = { "Ant Beetle", "Ant Beetle Fly", "Ant Beetle Fly", "Ant Beetle BroAnt", "Ant Fly", "Ant Beetle", "Ant Beetle Fly" };	// As their spawn data
 	public static readonly string[] s_towerNames = { "StrawberryShooter", "Cleaver", "WatermelonCatapult", "RollingPinTrap", "Frosting", "CarrotTower" };
 
 	public static Dictionary<string, StructureUnit> s_structures;
@@ -176,8 +178,8 @@ public static class Scenes
 		s_levelData = new Dictionary<string, LevelData>();
 		LevelDataFor(C_SPLASH);
 		LevelDataFor(C_WORLD_MAP);
-		foreach (string levelID in s_levelIDs)
-			LevelDataFor(levelID, "Ant", "Beetle", levelID == "Level06" ? "BroAnt" : "Fly");
+		for (int i = 0; i < s_levelIDs.Length; i++)
+			LevelDataFor(s_levelIDs[i], s_levelCreeps[i].Split(' '));
 	}
 
 	static AudioData Sound(string name)
@@ -450,6 +452,7 @@ public static class Scenes
 		Text(settings.m_debugButton.m_buttonLabel, "UI/Settings/Debug");
 		Text(settings.m_resetDemoButton.m_buttonLabel, "UI/Settings/ResetDemo");
 		Text(settings.m_exitToDesktopButton.m_buttonLabel, "UI/Settings/Quit");
+		Text(Control<UIButton>("creditsButton", settings).m_buttonLabel, "UI/Settings/Credits");
 		settings.m_mobileHeight = 500f;
 	}
 
@@ -465,6 +468,16 @@ public static class Scenes
 		Text(almanac.m_mostEffectiveAgainstLabel, "Almanac/MostEffectiveAgainst");
 		Text(almanac.m_previousPageButton.m_buttonLabel, "UI/Previous");
 		Text(almanac.m_nextPageButton.m_buttonLabel, "UI/Next");
+		Text(almanac.m_creepsTabButtonLeft.m_buttonLabel, "Almanac/Towers");
+		Text(almanac.m_creepsTabButtonRight.m_buttonLabel, "Almanac/Creeps");
+		// The tower page's parts under the tower panel, the creep pages under the creep panel
+		foreach (Transform part in almanac.transform.Cast<Transform>().ToArray())
+		{
+			if (part.name.StartsWith("creepPage"))
+				part.SetParent(almanac.m_creepPanel.transform, false);
+			else if (part.name != "towerPanel" && (part.name.StartsWith("tower") || part.name.StartsWith("mostEffective") || part.name == "creepListStartPosition"))
+				part.SetParent(almanac.m_towerPanel.transform, false);
+		}
 	}
 
 	// A creep icon with its count, as the spawn preview and the almanac show it.
@@ -495,6 +508,7 @@ public static class Scenes
 		}
 
 		Text(ui.m_readyDefendButton.m_buttonLabel, "UI/Ready");
+		Text(Control<UIButton>("settingsButton", ui.m_levelPanel).m_buttonLabel, "UI/Settings/Title");		// Wired to SettingsPanel.ToggleVisible
 
 		SpawnPreviewPanel preview = ui.m_spawnPreviewPanel;
 		preview.m_spawnWavePrefab = SpawnWavePrefab("SpawnWave");
@@ -574,11 +588,10 @@ public static class Scenes
 		map.m_endOfFreeDemoLevel = s_levelData["Level04"];
 		map.m_world2UnlockLevel = s_levelData["Level04"];
 		map.m_world3UnlockLevel = s_levelData["Level07"];
-		map.m_world2Clouds = new GameObject("World2Clouds").transform;
-		map.m_world3Clouds = new GameObject("World3Clouds").transform;
-		map.m_world2Clouds.SetParent(map.transform, false);
-		map.m_world3Clouds.SetParent(map.transform, false);
+		map.m_world2Clouds = Control<UIControl>("World2Clouds", map).transform;
+		map.m_world3Clouds = Control<UIControl>("World3Clouds", map).transform;
 		Text(map.m_almanacButton.m_buttonLabel, "UI/Almanac");
+		Text(Control<UIButton>("settingsButton", map).m_buttonLabel, "UI/Settings/Title");
 		Hide(map.m_tutorialPanel1, map.m_tutorialArrow1, map.m_tutorialPanel2, map.m_tutorialArrow2);
 		map.m_tutorialPanel1.m_maxSize = map.m_tutorialPanel2.m_maxSize = new Vector2(800f, 300f);
 
@@ -608,7 +621,7 @@ public static class Scenes
 			MapNode node = Control<MapNode>(levelID, map);
 			node.m_levelData = s_levelData[levelID];
 			node.m_prerequisiteLevel = previous;
-			node.m_victoryLevelSprites = new List<Sprite> { Art("NodeLocked"), Art("NodeWon"), Art("NodeUntouched") };
+			node.m_victoryLevelSprites = new List<Sprite> { Art("NodeNotWon"), Art("NodeWon"), Art("NodeUntouched") };
 			Text(Control<UILabel>("Name", node), node.m_levelData.m_displayName);
 			(levelID == "Level08" ? map.m_pineappleLevels : levelID == "Level06" || levelID == "Level07" ? map.m_carrotLevels : map.m_strawberryLevels).Add(node);
 			previous = node;

@@ -86,7 +86,7 @@ public class AlmanacPanel : UIControl
         if (!m_towersShowing && m_creepPageIndex >= m_creepPages.Count - 2)
             m_nextPageButton.SetVisible(false);
 
-        if (m_towersShowing)
+        if (m_towersShowing && m_towerPages.Count > 0)
             PopulateTowerPanel();
         else
             PopulateCreepPanel();
