@@ -82,7 +82,7 @@ public class ServicesTests : IDisposable
 	public void AServerThatIsDownShowsTheErrorLabel()
 	{
 		ShowLeaderboard(null);
-		Assert.False(WorldMapPanel.Get().m_mapNodePopupPanel.m_leaderboard.GetComponentsInChildren<LeaderboardEntry>().Any(e => e.m_visible));
+		Assert.DoesNotContain(WorldMapPanel.Get().m_mapNodePopupPanel.m_leaderboard.GetComponentsInChildren<LeaderboardEntry>(), e => e.m_visible);
 	}
 
 	// A patcher from before the update in the game's folder; the served zip holds the new one.

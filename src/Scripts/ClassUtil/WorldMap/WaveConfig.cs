@@ -25,6 +25,7 @@ public class WaveConfig : UIControl
 		m_waveDelay = waveDelay;
 		m_swarmPattern = swarmPattern;
 		m_owner = owner;
+		name = "Wave" + waveID;
 
 		m_countEdit.SetText(count);
 		m_spawnDelayEdit.SetText(spawnDelay.ToString());
