@@ -96,12 +96,18 @@ public static class Program
 		{
 			// An active object first; else a hidden one, as a button wired to a hidden panel reaches it
 			instance = UnityEngine.Object.FindObjectsOfType(type).Concat(Host.Roots.SelectMany(r => r.GetComponentsInChildren<Component>(true)).Where(type.IsInstanceOfType))
-				.FirstOrDefault(o => objectName == null || o.name == objectName || o is Component c && c.transform.parent && c.transform.parent.name + "/" + o.name == objectName)
+				.FirstOrDefault(o => objectName == null || Named(o) == objectName || o is Component c && c.transform.parent && Named(c.transform.parent) + "/" + Named(o) == objectName)
 				?? throw new Exception("no " + typeName + (objectName == null ? string.Empty : " named " + objectName));
 		}
 
 		object result = method.Invoke(instance, values);
 		return method.ReturnType == typeof(void) ? "ok" : "= " + result;
+	}
+
+	// A name as the scene shows it, without the "(Clone)" Unity gives copies.
+	static string Named(UnityEngine.Object o)
+	{
+		return o.name.Replace("(Clone)", string.Empty);
 	}
 
 	static object[] Arguments(MethodInfo method, string[] args)
@@ -146,7 +152,7 @@ public static class Program
 			}
 			text.Append("  " + string.Concat(Enumerable.Range(0, level.m_gridWidth).Select(x => x % 10)) + "\n");
 			foreach (StructureUnit structure in units.m_activeStructureUnits)
-				text.Append("  " + structure.name.Replace("(Clone)", string.Empty) + " at " + structure.m_gridPosition + ": " + structure.m_state + ", hp " + structure.m_currentHP + "/" + structure.m_maxHP + "\n");
+				text.Append("  " + Named(structure) + " at " + structure.m_gridPosition + ": " + structure.m_state + ", hp " + structure.m_currentHP + "/" + structure.m_maxHP + "\n");
 			foreach (EnemyUnit enemy in units.m_activeEnemyUnits)
 				text.Append("  " + enemy.m_id + " at " + enemy.GetPosition() + ", hp " + enemy.m_currentHP + "\n");
 		}
@@ -155,6 +161,9 @@ public static class Program
 
 	static char Cell(GridCoords cell, Level level, UnitSystem units)
 	{
+		FootprintVisual footprint = UnityEngine.Object.FindObjectsOfType<FootprintVisual>().FirstOrDefault(f => f.m_gridPosition == cell);
+		if (footprint)
+			return footprint.m_spriteRenderer.color == Player.Get().m_validColor ? '+' : 'x';
 		if (units.m_activeEnemyUnits.Any(e => (int)e.GetPosition().x == cell.x && (int)e.GetPosition().y == cell.y))
 			return 'e';
 		StructureUnit structure = units.StructureAtCell(cell);
@@ -164,6 +173,9 @@ public static class Program
 			return '>';
 		if (units.m_activeUnits.Any(u => u is BroAntThrowable && ((BroAntThrowable)u).m_gridPosition == cell))
 			return 'r';
+		LineRenderer path = Player.Get().m_pathingLine.m_lineRenderer;
+		if (path.gameObject.activeInHierarchy && Enumerable.Range(0, path.positionCount).Any(i => (int)path.GetPosition(i).x == cell.x && (int)path.GetPosition(i).y == cell.y))
+			return path.startColor != Player.Get().m_pathingLine.m_color ? '!' : '*';
 		return '.';
 	}
 
@@ -186,6 +198,8 @@ public static class Program
 			string kind = control is UIButton ? (((UIButton)control).IsEnabled() ? "button " : "disabled button ") : string.Empty;
 			string value = control is UISlider ? " " + ((UISlider)control).GetCurrentValueFloat() : control is UICheckbox ? (((UICheckbox)control).GetChecked() ? " on" : " off")
 				: control is UIDropdown ? " " + ((UIDropdown)control).m_dropdown.captionText.text : control is UIImage && ((UIImage)control).m_imageComponent.sprite ? " " + ((UIImage)control).m_imageComponent.sprite.name : string.Empty;
+			StructureUnit owner = gameObject.GetComponentInParent<StructureUnit>();
+			value += owner ? " of " + Named(owner) + " at " + owner.m_gridPosition : string.Empty;
 			text.Append(new string(' ', depth * 2) + "[" + kind + gameObject.name + value + "]" + (control.m_tooltipText != string.Empty && control is UIButton ? " tooltip: " + control.m_tooltipText.Replace("\n", " / ") : string.Empty) + "\n");
 			depth++;
 		}

@@ -235,7 +235,8 @@ public class Player : MonoBehaviour
 		}
 		else
 		{
-			StructureUnit structure = UnitSystem.Get().StructureAtCell(position);
+			// A plant being harvested no longer takes its cell, but it can still be clicked.
+			StructureUnit structure = UnitSystem.Get().m_activeStructureUnits.Find(s => !s.m_onGrid && s.OccupiesCell(position)) ?? UnitSystem.Get().StructureAtCell(position);
 			if (structure)
 				RadialMenu.Get().Open(structure);
 			else
