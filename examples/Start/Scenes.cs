@@ -79,6 +79,18 @@ public static class Scenes
 		return part;
 	}
 
+	// An animator whose controller holds these parameters (name:Type) and clips.
+	static Animator Animated(GameObject target, string parameters, params string[] clips)
+	{
+		Animator animator = target.AddComponent<Animator>();
+		animator.runtimeAnimatorController = new RuntimeAnimatorController
+		{
+			parameters = parameters.Split(' ', System.StringSplitOptions.RemoveEmptyEntries).Select(p => new AnimatorControllerParameter { name = p.Split(':')[0], type = System.Enum.Parse<AnimatorControllerParameterType>(p.Split(':')[1]) }).ToArray(),
+			animationClips = clips.Select(c => new AnimationClip { name = c, length = 1.5f }).ToArray()
+		};
+		return animator;
+	}
+
 	static void Text(UILabel label, string key)
 	{
 		label.m_textComponent.text = key;
@@ -249,7 +261,7 @@ public static class Scenes
 	static T TowerPrefab<T>(string name, float range, float attacksPerSecond, int damage, float damageRadius, ProjectileUnit projectile) where T : AbilCommand
 	{
 		StructureUnit structure = Structure(name, 1, new Resources(1, 20, 0), 2f, 10);
-		structure.m_animator = structure.gameObject.AddComponent<Animator>();
+		structure.m_animator = Animated(structure.gameObject, "casting:Bool fire:Trigger");
 		structure.m_noTargetIcon = Icon(structure, "NoTargetIcon");
 		structure.m_noWorkerIcon = Icon(structure, "NoWorkerIcon");
 		structure.m_cooldownIcon = Icon(structure, "CooldownIcon");
@@ -266,6 +278,7 @@ public static class Scenes
 		ability.m_tooltip = "Ability/" + name + "/Tooltip";
 		ability.m_projectileProps = new ProjectileProps();
 		ability.m_cooldown = 8;
+		ability.m_animFlagOnCastStart = AnimParams.casting;
 
 		UpgradeData upgrade = Data<UpgradeData>(name + "Upgrade1");
 		upgrade.m_name = "Upgrade/" + name + "/Name";
@@ -527,6 +540,8 @@ public static class Scenes
 		victory.m_endlessDisabledTooltip = "UI/Endless/Disabled";
 		victory.m_victoryStinger = Sound("VictoryStinger");
 		victory.m_defeatStinger = Sound("DefeatStinger");
+		victory.m_animator = Animated(victory.gameObject, "", "victory", "defeat");
+		ui.m_resourcesPanel.m_animator = Animated(ui.m_resourcesPanel.gameObject, "rest:Trigger");
 		Text(victory.m_continueButton.m_buttonLabel, "UI/Continue");
 		Text(victory.m_restartLevelButton.m_buttonLabel, "UI/Settings/Restart");
 		Text(victory.m_playEndlessButton.m_buttonLabel, "UI/Endless");
