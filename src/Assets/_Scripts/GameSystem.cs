@@ -253,12 +253,16 @@ public class GameSystem : MonoBehaviour
 
 	private void GameLoop()
 	{
-		m_gameLoop++;
 		Level level = Level.Get();
 		UnitSystem unitSystem = UnitSystem.Get();
 
+		// The tutorial's pause holds the game still but for the tutorial, which waits on the player meanwhile.
+		if (!m_specialTutorialPause)
+			m_gameLoop++;
 		if (level.m_levelScript != null)
 			level.m_levelScript.Think();
+		if (m_specialTutorialPause)
+			return;
 
 		if (!m_isDay)
 		{
@@ -373,7 +377,6 @@ public class GameSystem : MonoBehaviour
 	public void SetTutorialPause(bool paused)
 	{
 		m_specialTutorialPause = paused;
-		UpdateTimeScale();
 	}
 
 	public void SetGameSpeed(float speed)
@@ -384,7 +387,7 @@ public class GameSystem : MonoBehaviour
 
 	private void UpdateTimeScale()
 	{
-		Time.timeScale = (m_paused || m_hiddenPause || m_specialTutorialPause) ? 0f : m_gameSpeed;
+		Time.timeScale = (m_paused || m_hiddenPause) ? 0f : m_gameSpeed;
 	}
 
 	#endregion
