@@ -48,7 +48,7 @@ public class AbilityTests
 		Assert.Equal(3, Player.Get().m_resources.workers);
 
 		Play.Night(true);
-		Assert.False(strawberry.HasBuff(strawberry.m_abilities[0].m_buffToApply));
+		Assert.Equal(1, (int)strawberry.AttackSpeedMultiplier());
 	}
 
 	[Fact]

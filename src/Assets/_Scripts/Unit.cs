@@ -76,11 +76,6 @@ public class Unit : MonoBehaviour
 		OnBuffsChanged();
 	}
 
-	public bool HasBuff(Buff buff)
-	{
-		return m_buffs.Contains(buff);
-	}
-
 	public FixedPoint SpeedMultiplier()
 	{
 		FixedPoint multiplier = 1;
