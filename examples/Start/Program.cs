@@ -141,7 +141,7 @@ public static class Program
 		if (gameSystem && gameSystem.m_levelLoaded && level)
 		{
 			Resources stock = Player.Get().m_resources;
-			text.Append("Day " + gameSystem.m_currentDay + "/" + level.m_dayCount + (gameSystem.m_isDay ? " (day)" : " (night)") + ", eggs " + stock.workers + ", flour " + stock.gold + ", spice " + stock.upgradium + ", placing: " + Player.Get().m_placementMode + "\n");
+			text.Append("Day " + gameSystem.m_currentDay + "/" + level.m_dayCount + (gameSystem.m_isDay ? " (day)" : " (night)") + ", eggs " + stock.workers + ", flour " + stock.gold + ", spice " + stock.upgradium + ", placing: " + Player.Get().m_placementMode + (gameSystem.m_levelEnded ? ", ended at victory level " + gameSystem.m_victoryLevel : string.Empty) + "\n");
 			UnitSystem units = UnitSystem.Get();
 			for (int y = level.m_gridHeight - 1; y >= 0; y--)
 			{
