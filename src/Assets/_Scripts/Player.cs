@@ -209,11 +209,16 @@ public class Player : MonoBehaviour
 		GridCoords start = level.m_spawnPoints[0].m_gridPosition;
 		if (withoutStructure)
 			return new Pathing(start);
-		if (m_placementPrefab.m_isCake)
-			return new Pathing(start, null, false, m_placementPrefab.CellsAt(position));
-		if (!UnitSystem.Get().m_cakeUnit)
+		if (!m_placementPrefab.m_isCake && !UnitSystem.Get().m_cakeUnit)
 			return null;
-		return new Pathing(start, m_placementPrefab.m_blocksPathing ? m_placementPrefab.CellsAt(position) : null);
+		return PathWith(start, m_placementPrefab, position);
+	}
+
+	// The path from a cell with the structure standing at the position: a cake is the goal, others may block.
+	private static Pathing PathWith(GridCoords start, StructureUnit structure, GridCoords position)
+	{
+		List<GridCoords> cells = structure.CellsAt(position);
+		return structure.m_isCake ? new Pathing(start, null, false, cells) : new Pathing(start, structure.m_blocksPathing ? cells : null);
 	}
 
 	private bool PlacementValid(GridCoords position)
@@ -336,19 +341,10 @@ public class Player : MonoBehaviour
 	// With the structure's cells blocked, every spawn point still has a path to the cake. Without a cake, mustHavePath decides.
 	public bool ValidatePathingForStructure(GridCoords position, StructureUnit structure, bool mustHavePath)
 	{
-		List<GridCoords> cells = structure.CellsAt(position);
-		bool cake = structure.m_isCake;
-		if (!cake && !UnitSystem.Get().m_cakeUnit)
+		if (!structure.m_isCake && !UnitSystem.Get().m_cakeUnit)
 			return !mustHavePath;
 
-		List<SpawnPoint> spawnPoints = Level.Get().m_spawnPoints;
-		for (int i = 0; i < spawnPoints.Count; i++)
-		{
-			Pathing pathing = cake ? new Pathing(spawnPoints[i].m_gridPosition, null, false, cells) : new Pathing(spawnPoints[i].m_gridPosition, structure.m_blocksPathing ? cells : null);
-			if (!pathing.m_pathFound)
-				return false;
-		}
-		return true;
+		return Level.Get().m_spawnPoints.TrueForAll(s => PathWith(s.m_gridPosition, structure, position).m_pathFound);
 	}
 
 	#endregion
