@@ -163,7 +163,12 @@ public static class Program
 	{
 		FootprintVisual footprint = UnityEngine.Object.FindObjectsOfType<FootprintVisual>().FirstOrDefault(f => f.m_gridPosition == cell);
 		if (footprint)
-			return footprint.m_spriteRenderer.color == Player.Get().m_validColor ? '+' : 'x';
+		{
+			// Valid or not by the colour; its alpha pulses
+			Color shown = footprint.m_spriteRenderer.color;
+			shown.a = Player.Get().m_validColor.a;
+			return shown == Player.Get().m_validColor ? '+' : 'x';
+		}
 		if (units.m_activeEnemyUnits.Any(e => (int)e.GetPosition().x == cell.x && (int)e.GetPosition().y == cell.y))
 			return 'e';
 		StructureUnit structure = units.StructureAtCell(cell);

@@ -395,6 +395,7 @@ public static class Scenes
 		player.m_errorSoundTowerActivation = s_errorSound;
 		player.m_footprintPrefab = Prefab<FootprintVisual>("Footprint");
 		player.m_footprintPrefab.m_spriteRenderer = player.m_footprintPrefab.gameObject.AddComponent<SpriteRenderer>();
+		player.m_footprintPrefab.m_pulseColorAlphaAdjustment = -0.5f;
 		player.m_pathingLine = Line("PathingLine", root.transform);
 
 		BuildUI(root);

@@ -100,11 +100,13 @@ public class AbilityTests
 		Assert.Single(Object.FindObjectsOfType<VisualFX>());
 
 		EnemyUnit rolledOver = Creep("Beetle", 5, 0);
+		EnemyUnit onTheWay = Creep("Beetle", 5, 3);
 		Boot.Type("Player.ClickCell 5 6");
 		Boot.Type("RadialMenu.CommandClicked 6");
 		Boot.Type("StructureUnit[RollingPinTrap].AbilityButtonClicked");
 		Boot.Run(1.5f);
 		Assert.True(rolledOver.m_currentHP <= 10);
+		Assert.True(onTheWay.m_currentHP <= 10);
 		Assert.Equal(1, DataCollection.Get().abilityUsageData[0].rollingPinFired);
 	}
 

@@ -110,6 +110,8 @@ public class DayNightTests
 		Assert.True(almanac.GetVisibleInHierarchy());
 		Assert.Equal("Ant", almanac.m_creepPage1.m_nameLabel.GetText());
 		Assert.False(ants.m_newCreepImage.m_visible);
+		Boot.Run(0.1f);
+		Assert.Equal(4, preview.m_wavesControl.GetComponentInChildren<SpawnPreviewWave>().m_count);
 
 		preview.ToggleAllWavesPanel();
 		Assert.True(UISystem.Get().m_allWavesPanel.m_visible);

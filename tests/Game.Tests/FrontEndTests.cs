@@ -248,6 +248,8 @@ public class FrontEndTests
 		Assert.Equal("Strawberry Shooter", almanac.m_towerNameLabel.GetText());
 		Assert.True(almanac.m_mostEffectiveAgainstLabel.m_visible);
 		Assert.False(almanac.m_previousPageButton.m_visible);
+		Click("AlmanacPanel.CreepsButtonClicked");
+		Assert.False(almanac.m_nextPageButton.m_visible);
 	}
 
 	[Fact]

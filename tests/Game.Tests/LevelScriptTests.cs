@@ -31,6 +31,7 @@ public class LevelScriptTests
 		Boot.Run(1.5f);
 		Say("TutorialPanel.Click", "TutorialPanel.Click");
 		Boot.Run(2f);
+		Assert.EndsWith("Click it to see its range.", Panel().m_tutorialTextLabel.GetText());
 		Say("Player.ClickCell 5 6", "TutorialPanel.Click", "TutorialPanel.Click");
 		Assert.True(ui.m_buildingPanel.m_buildingButtons[0].m_flashing);
 		foreach (string cell in new[] { "4 3", "4 5", "6 3", "6 5" })

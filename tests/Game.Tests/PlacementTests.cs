@@ -19,6 +19,8 @@ public class PlacementTests
 		Assert.Equal(StructurePlacementMode.structure, player.m_placementMode);
 		Boot.Type("Player.HoverCell 9 3");
 		Assert.Equal(4, Object.FindObjectsOfType<FootprintVisual>().Length);
+		Boot.Run(0.25f);
+		Assert.All(Object.FindObjectsOfType<FootprintVisual>(), f => Assert.InRange(f.m_spriteRenderer.color.a, 0.6f, 0.9f));
 		Boot.Type("Player.ClickCell 9 3");
 		Assert.Equal(StructurePlacementMode.none, player.m_placementMode);
 		Assert.False(UISystem.Get().m_buildingPanel.m_cakeButton.m_visible);
@@ -56,7 +58,7 @@ public class PlacementTests
 
 		Boot.Type("BuildingButton[Wall].Click");
 		Boot.Type("Player.HoverCell 2 7");
-		Assert.All(Object.FindObjectsOfType<FootprintVisual>(), f => Assert.Equal(Player.Get().m_invalidColor, f.m_spriteRenderer.color));
+		Assert.All(Object.FindObjectsOfType<FootprintVisual>(), f => Assert.Equal(Player.Get().m_invalidColor.r, f.m_spriteRenderer.color.r));
 		Boot.Type("Player.ClickCell 2 7");
 		Boot.Run(0.2f);
 		Assert.Equal(StructurePlacementMode.structure, Player.Get().m_placementMode);

@@ -37,6 +37,9 @@ public class Player : MonoBehaviour
 	private StructureUnit m_placementPrefab;
 	private AbilCommand m_targetingAbility;
 	private List<FootprintVisual> m_footprints = new List<FootprintVisual>();
+	private const float C_FOOTPRINT_PULSE_TIME = 0.5f;
+	private float m_footprintPulseTimer = 0.0f;
+	private bool m_footprintPulseForward = true;
 	private List<Job> m_jobs = new List<Job>();
 
 	public static Player Get()
@@ -314,8 +317,20 @@ public class Player : MonoBehaviour
 	// Called each frame by GameSystem.
 	public void FrameUpdate()
 	{
-		if (m_pathingLine && m_placementMode == StructurePlacementMode.structure)
+		if (m_placementMode != StructurePlacementMode.structure)
+			return;
+		if (m_pathingLine)
 			m_pathingLine.FrameUpdate();
+
+		// The footprints pulse: t from 0 to 1, then back
+		m_footprintPulseTimer += Time.deltaTime;
+		if (m_footprintPulseTimer > C_FOOTPRINT_PULSE_TIME)
+		{
+			m_footprintPulseTimer -= C_FOOTPRINT_PULSE_TIME;
+			m_footprintPulseForward = !m_footprintPulseForward;
+		}
+		for (int i = 0; i < m_footprints.Count; i++)
+			m_footprints[i].UpdateColor(m_footprintPulseTimer / C_FOOTPRINT_PULSE_TIME, m_footprintPulseForward);
 	}
 
 	#endregion

@@ -16,7 +16,8 @@ public class ProjectileUnit : Unit
 		ProjectileUnit shot = Launch(projectile, from);
 		yield return WaitLoops(FlightLoops(projectile, FVector2.Distance(from, targetPoint)));
 
-		HitPoint(targetPoint, props);
+		// A rolling pin, which stays where it stops, hits all along the line it rolled; the rest hit where they land
+		HitLine(projectile && projectile.m_attachTime > 0 ? from : targetPoint, targetPoint, props);
 		if (shot)
 		{
 			shot.SetPosition(targetPoint);
@@ -87,7 +88,7 @@ public class ProjectileUnit : Unit
 		if (props.m_damageRadius > 0)
 		{
 			if (target)
-				HitPoint(target.GetPosition(), props);
+				HitLine(target.GetPosition(), target.GetPosition(), props);
 		}
 		else if (target && target.m_currentHP > 0)
 		{
@@ -95,12 +96,12 @@ public class ProjectileUnit : Unit
 		}
 	}
 
-	private static void HitPoint(FVector2 point, ProjectileProps props)
+	private static void HitLine(FVector2 start, FVector2 end, ProjectileProps props)
 	{
 		if (props.m_damageRadius <= 0)
 			return;
 
-		List<EnemyUnit> targets = UnitSystem.Get().EnemyUnitsInRangeOfPoint(point, props.m_damageRadius, props.m_hitsGround, props.m_hitsFlying);
+		List<EnemyUnit> targets = UnitSystem.Get().EnemyUnitsInRangeOfLine(start, end, props.m_damageRadius, props.m_hitsGround, props.m_hitsFlying);
 		targets = TargetFilters.NotInvulnerable(targets);
 		for (int i = 0; i < targets.Count; i++)
 			targets[i].TakeDamage(props.DamageTo(targets[i]));

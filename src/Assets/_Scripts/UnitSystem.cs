@@ -63,12 +63,22 @@ public class UnitSystem : MonoBehaviour
 
 	public List<EnemyUnit> EnemyUnitsInRangeOfPoint(FVector2 point, FixedPoint radius, bool hitsGround, bool hitsFlying)
 	{
+		return EnemyUnitsInRangeOfLine(point, point, radius, hitsGround, hitsFlying);
+	}
+
+	// The enemies within radius of the line from start to end.
+	public List<EnemyUnit> EnemyUnitsInRangeOfLine(FVector2 start, FVector2 end, FixedPoint radius, bool hitsGround, bool hitsFlying)
+	{
+		FVector2 line = end - start;
+		FixedPoint lengthSquared = line.x * line.x + line.y * line.y;
 		List<EnemyUnit> inRange = new List<EnemyUnit>();
 		for (int i = 0; i < m_activeEnemyUnits.Count; i++)
 		{
 			EnemyUnit enemy = m_activeEnemyUnits[i];
+			FVector2 offset = enemy.GetPosition() - start;
+			FixedPoint along = lengthSquared > 0 ? FixedPoint.Min(1, FixedPoint.Max(0, (offset.x * line.x + offset.y * line.y) / lengthSquared)) : (FixedPoint)0;
 			FixedPoint reach = radius + (enemy.m_circleCollider ? enemy.m_circleCollider.m_radius : (FixedPoint)0);
-			if (FVector2.Distance(point, enemy.GetPosition()) <= reach)
+			if (FVector2.Distance(start + line * along, enemy.GetPosition()) <= reach)
 				inRange.Add(enemy);
 		}
 		return TargetFilters.CanHit(inRange, hitsGround, hitsFlying);

@@ -333,6 +333,7 @@ public class AlmanacPanel : UIControl
         m_creepPageIndex = 0;
         PopulateCreepPanel();
         m_previousPageButton.SetVisible(true);
+        m_nextPageButton.SetVisible(m_creepPageIndex < m_creepPages.Count - 2);
     }
 
     public void JumpToCreep(EnemyUnit creep)

@@ -124,7 +124,8 @@ public class SpawnPreviewPanel : UIControl {
 	public void DecrementCreepCount(EnemyUnit creep) {
 		for(int i = 0; i < m_waves.Count; ++i) {
 			if(m_waves[i].m_creep.m_id == creep.m_id) {
-				m_waves[i].SetCount(m_waves[i].m_count-1);
+				m_counts[i]--;
+				m_waves[i].SetCount(m_counts[i]);
 				break;
 			}
 		}
