@@ -22,11 +22,16 @@ public static class Scenes
 	static List<TowerAlmanacData> s_towerPages;
 	static AudioData s_clickSound, s_errorSound;
 	static RunMode s_runMode;
+	static string s_latestGameBuildID;
+	static string[] s_debugSettings;
 
 	// Makes the prefabs and registers every scene's builder.
-	public static void Register(RunMode runMode)
+	// The run mode, and what the start's options set in the inspector: the latest game build and debug settings by name.
+	public static void Register(RunMode runMode, string latestGameBuildID = "", params string[] debugSettings)
 	{
 		s_runMode = runMode;
+		s_latestGameBuildID = latestGameBuildID;
+		s_debugSettings = debugSettings;
 		MakePrefabs();
 		SceneManager.RegisterScene(GameConstants.C_GAME_SYSTEM_SCENE, BuildGameSystem);
 		SceneManager.RegisterScene(C_SPLASH, BuildSplashScreen);
@@ -368,6 +373,9 @@ public static class Scenes
 		gameSystem.m_debugOrRelease = s_runMode == RunMode.debug ? DebugOrRelease.debug : DebugOrRelease.release;
 		gameSystem.m_buildID = "1.0.0";
 		gameSystem.m_latestPatcherBuildID = 1;
+		gameSystem.m_latestGameBuildID = s_latestGameBuildID;
+		foreach (string setting in s_debugSettings)
+			typeof(DebugSettings).GetField(setting).SetValue(gameSystem.m_debugSettings, true);
 		gameSystem.m_levels.AddRange(s_levelData.Values);
 		gameSystem.m_worldMapLevel = s_levelData[C_WORLD_MAP];
 		gameSystem.m_splashScreenLevel = s_levelData[C_SPLASH];
@@ -549,6 +557,7 @@ public static class Scenes
 		Text(victory.m_worldMapButton.m_buttonLabel, "UI/Settings/ReturnToMap");
 		Text(victory.m_demoContinueButton.m_buttonLabel, "UI/Continue");
 		Text(victory.m_demoRestartLevelButton.m_buttonLabel, "UI/Settings/Restart");
+		Hide(victory.m_restartLevelButton);
 
 		PostLevelSurveyPanel survey = ui.m_postLevelSurveyPanel;
 		Text(Control<UILabel>("Question", survey), "UI/Survey");
@@ -586,6 +595,7 @@ public static class Scenes
 		Text(splash.m_playButton.m_buttonLabel, "UI/Play");
 		Text(splash.m_settingsButton.m_buttonLabel, "UI/Settings/Title");
 		Text(Control<UILabel>("Text", splash.m_updateAvailablePanel), "UI/UpdateAvailable");
+		Text(Control<UIButton>("downloadButton", splash.m_updateAvailablePanel).m_buttonLabel, "UI/Download");
 		splash.m_downloadString = "UI/Download/Downloading";
 		splash.m_extractString = "UI/Download/Extracting";
 		splash.m_deleteString = "UI/Download/Deleting";
@@ -618,7 +628,7 @@ public static class Scenes
 			popup.m_creepImages.Add(Control<UIImage>("Creep" + i, popup));
 			popup.m_newCreepImages.Add(Control<UIImage>("NewCreep" + i, popup));
 		}
-		Text(Control<UILabel>("Play", popup), "UI/Play");
+		Text(Control<UIButton>("playButton", popup).m_buttonLabel, "UI/Play");
 		UILeaderboard leaderboard = popup.m_leaderboard;
 		leaderboard.m_entryPrefab = AsPrefab(leaderboard.m_entryPrefab);
 		leaderboard.m_entryCount = 8;
@@ -668,6 +678,7 @@ public static class Scenes
 		cameraObject.transform.SetParent(root.transform, false);
 		level.m_mainCamera = cameraObject.AddComponent<MainCamera>();
 		level.m_mainCamera.m_camera = cameraObject.AddComponent<Camera>();
+		cameraObject.transform.position = level.m_cameraBounds.center;
 		level.m_mainCamera.m_edgeBuffer = 1f;
 		level.m_mainCamera.m_mouseSpeed = 1f;
 		level.m_mainCamera.m_touchSpeed = 0.02f;

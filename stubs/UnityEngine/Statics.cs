@@ -31,8 +31,9 @@ public static class Screen
     public static int height { get; private set; } = 1080;
     public static bool fullScreen { get; set; } = true;
 
-    // As a monitor reports them, 1920x1080 twice at two refresh rates.
-    public static Resolution[] resolutions => new[] { R(1280, 720, 60), R(1366, 768, 60), R(1600, 900, 60), R(1920, 1080, 60), R(1920, 1080, 144), R(2560, 1440, 60) };
+    // As a monitor reports them, 1920x1080 twice at two refresh rates, then 4:3, 5:4 and 16:10 ones.
+    public static Resolution[] resolutions => new[] { R(1280, 720, 60), R(1366, 768, 60), R(1600, 900, 60), R(1920, 1080, 60), R(1920, 1080, 144), R(2560, 1440, 60),
+        R(1024, 768, 60), R(1280, 1024, 60), R(1680, 1050, 60) };
     public static Resolution currentResolution => R(width, height, 60);
 
     public static void SetResolution(int width, int height, bool fullscreen) { Screen.width = width; Screen.height = height; fullScreen = fullscreen; }

@@ -48,8 +48,7 @@ public class ControlsTests
 		SplashScreenPanel splash = SplashScreenPanel.Get();
 		Assert.Equal("Play", splash.m_playButton.GetText());
 
-		splash.m_playButton.MouseDown();
-		Assert.Contains(AudioEngine.Get().m_audioSource.played, clip => clip.name == "Click");
+		Assert.EndsWith("played Click", Boot.Type("UIButton[playButton].MouseDown"));
 
 		splash.SettingsButtonClicked();
 		SettingsPanel settings = UISystem.Get().m_settingsPanel;

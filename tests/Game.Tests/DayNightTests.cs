@@ -191,18 +191,12 @@ public class DayNightTests
 	{
 		Level level = Boot.Level("Level01");
 		Transform camera = Camera.main.transform;
-		Input.SetAxis("Mouse X", -100f);
-		Input.SetMouseButton(0, true);
-		Boot.Run(0.1f);
-		Input.SetMouseButton(0, false);
-		Boot.Run(0.1f);
+		Assert.Equal(6f, camera.position.x);
+		Boot.Type("drag -100 0");
 		Assert.Equal(9.11f, camera.position.x, 2);
 
-		Input.SetAxis("Mouse X", 100f);
 		Boot.Type("BuildingButton[Wall].Click");
-		Input.SetMouseButton(0, true);
-		Boot.Run(0.1f);
-		Input.SetMouseButton(0, false);
+		Boot.Type("drag 100 0");
 		Assert.Equal(9.11f, camera.position.x, 2);
 
 		Screen.SetResolution(1280, 1024, false);

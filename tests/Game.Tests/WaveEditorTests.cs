@@ -42,7 +42,7 @@ public class WaveEditorTests : IDisposable
 	public void EditedWavesAreDumpedAndALevelLoadedFromTheFileSpawnsThem()
 	{
 		WaveEditorPanel editor = Open("Level01");
-		Boot.Type("UIListItemButton.OnListItemClick");
+		Boot.Type("UIListItemButton[SpawnPoint0].OnListItemClick");
 		Assert.Equal("SpawnPoint0", editor.m_spawnPointsList.m_selectedPointLabel.GetText());
 		Set("nightEdit", "2");
 		Assert.Equal(6, Rows(editor)[0].m_count);
