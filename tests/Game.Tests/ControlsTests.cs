@@ -39,6 +39,10 @@ public class ControlsTests
 		Assert.Equal(new Vector2(100f, 75f), speed.m_rectTransform.anchoredPosition);
 		speed.SetSize(new Vector2(100f, 100f));
 		Assert.Equal(new Vector2(75f, 75f), speed.GetSize());
+		// a blend of both scales each axis by the whole factor, as the size is
+		ui.m_canvasScaler.matchWidthOrHeight = 0.5f;
+		speed.SetAnchoredPosition(new Vector2(100f, 100f));
+		Assert.Equal(new Vector2(75f, 75f), speed.m_rectTransform.anchoredPosition);
 	}
 
 	[Fact]
@@ -106,6 +110,8 @@ public class ControlsTests
 		upgrade.m_damageBonus = 3;
 		upgrade.m_cooldownReduction = 0.3333f;
 		Assert.Equal("Adds 3 damage and takes 0.33 of the cooldown off.", GameStrings.String("Upgrade/Description", upgrade));
+		upgrade.m_cooldownReduction = 0.5f;
+		Assert.Equal("Adds 3 damage and takes 0.5 of the cooldown off.", GameStrings.String("Upgrade/Description", upgrade));
 
 		Assert.Equal("1 Egg, <color=red>20 Flour</color>, 2 Spice", GameStrings.ResourceCostString(new Resources(1, 20, 2), new Resources(3, 10, 2)));
 

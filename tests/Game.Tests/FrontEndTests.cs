@@ -220,10 +220,20 @@ public class FrontEndTests
 	[Fact]
 	public void OnlyUnlockedPagesShowAndTheRadialMenuJumpsToItsTower()
 	{
+		// Past the last tower page with no creep page yet: an empty creep panel, and no next page
+		Map(RunMode.standalone, null);
+		PlayerProgress.UnlockTowerPage("StrawberryShooterPage");
+		Click("WorldMapPanel.AlmanacButtonClicked");
+		Click("AlmanacPanel.NextPageButtonClicked");
+		AlmanacPanel almanac = UISystem.Get().m_almanacPanel;
+		Assert.True(almanac.m_creepPanel.GetVisibleInHierarchy());
+		Assert.False(almanac.m_creepPage1.m_visible);
+		Assert.False(almanac.m_nextPageButton.m_visible);
+
 		// Only the tower the level shows is unlocked
 		Boot.Level("Level01");
 		Click("SpawnPreviewWave.SpawnPreviewWaveButtonClick");
-		AlmanacPanel almanac = UISystem.Get().m_almanacPanel;
+		almanac = UISystem.Get().m_almanacPanel;
 		Assert.Equal(new[] { "StrawberryShooterPage" }, almanac.m_towerPages.Select(p => p.name));
 		Assert.Equal("Ant", almanac.m_creepPage1.m_nameLabel.GetText());
 

@@ -64,6 +64,16 @@ public class PlacementTests
 		Assert.Equal(StructurePlacementMode.structure, Player.Get().m_placementMode);
 		Assert.False(UnitSystem.Get().StructureAtCell(new GridCoords(2, 7)));
 		Assert.NotEqual(Player.Get().m_pathingLine.m_color, Player.Get().m_pathingLine.m_lineRenderer.startColor);
+
+		// Grasshopper lines flash in the line's place and get its colour back when the flashing stops
+		PathingLine line = Player.Get().m_pathingLine;
+		line.m_grasshopperLinePrefab = new GameObject("Hop", typeof(LineRenderer));
+		line.SetGrasshopperPoints(new System.Collections.Generic.List<System.Collections.Generic.List<Vector3>> { new() { Vector3.zero, Vector3.one } });
+		Boot.Run(0.2f);
+		LineRenderer hop = line.GetComponentsInChildren<LineRenderer>().Last();
+		Assert.NotEqual(line.m_color, hop.startColor);
+		Boot.Type("Player.CancelPlacement");
+		Assert.Equal(line.m_color, hop.startColor);
 	}
 
 	[Fact]

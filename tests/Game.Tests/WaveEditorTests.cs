@@ -42,6 +42,8 @@ public class WaveEditorTests : IDisposable
 	public void EditedWavesAreDumpedAndALevelLoadedFromTheFileSpawnsThem()
 	{
 		WaveEditorPanel editor = Open("Level01");
+		Set("waveCountEdit", "3");		// no spawn point chosen yet: nothing to apply
+		Assert.Equal("0", editor.m_waveCountEdit.GetText());
 		Boot.Type("UIListItemButton[SpawnPoint0].OnListItemClick");
 		Assert.Equal("SpawnPoint0", editor.m_spawnPointsList.m_selectedPointLabel.GetText());
 		Set("nightEdit", "2");

@@ -24,7 +24,7 @@ public class DataQuerySystem : MonoBehaviour
 
 	#region Build
 
-	private const string C_GET_BUILD = "http://www.service.example/cgi-bin/getLatestBuild.php";
+	private const string C_GET_BUILD = "https://www.service.example/cgi-bin/getLatestBuild.php";
 
 	#endregion // Build
 
@@ -63,13 +63,13 @@ public class DataQuerySystem : MonoBehaviour
 
 	private IEnumerator RequestLeaderboardData( List< string > levels )
 	{
-		while( m_requestCount >= m_maxRequestsPerSecond )
-		{
-			yield return new WaitForSecondsRealtime( m_requestWaitTime );
-		}
-
 		for( int i = 0; i < levels.Count; i++ )
 		{
+			while( m_requestCount >= m_maxRequestsPerSecond )
+			{
+				yield return new WaitForSecondsRealtime( m_requestWaitTime );
+			}
+
 			PostLeaderboardGet( C_GET_LEADERBOARD, levels[ i ], LeaderboardCache.ParseAndStoreData );
 		}
 	}

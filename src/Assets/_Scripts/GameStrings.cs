@@ -173,7 +173,7 @@ public class GameStrings : MonoBehaviour
 					
 					string value = ValueFromVariablePath( pathString, obj, path );
 
-					if( iStart > 0 )
+					if( iStart > 0 && iStart < value.Length )
 					{
 						value = value.Substring( 0, iStart );
 					}

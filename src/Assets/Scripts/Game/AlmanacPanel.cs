@@ -202,8 +202,12 @@ public class AlmanacPanel : UIControl
     {
         m_towersShowing = false;
 
-        CreepAlmanacData page1 = m_creepPages[m_creepPageIndex];
-        PlayerProgress.SetCreepPageViewed(page1.name);
+        CreepAlmanacData page1 = null;
+        if (m_creepPageIndex < m_creepPages.Count)
+        {
+            page1 = m_creepPages[m_creepPageIndex];
+            PlayerProgress.SetCreepPageViewed(page1.name);
+        }
 
         CreepAlmanacData page2 = null;
         if (m_creepPageIndex + 1 < m_creepPages.Count)

@@ -99,7 +99,7 @@ public class VictoryDefeatPanel : UIControl {
 		
 		m_cakeImage.SetVisible(true);
 		
-		if(cakeUnit.m_currentHP == cakeUnit.m_maxHP && GameSystem.Get().m_victoryLevel < GameConstants.C_MAX_VIC_LEVEL) {
+		if(cakeUnit.m_currentHP != cakeUnit.m_maxHP && GameSystem.Get().m_victoryLevel < GameConstants.C_MAX_VIC_LEVEL) {
 			m_cakeBandaidImage.SetVisible(true);
 		} else {
 			m_cakeBandaidImage.SetVisible(false);

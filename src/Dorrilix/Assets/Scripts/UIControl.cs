@@ -156,10 +156,10 @@ public class UIControl : MonoBehaviour
         float yScalar = 1.0f - xScalar;
 
         if (xScalar > 0.0f)  //  Only apply the change if we will need to use the x axis for scaling.
-            position.x *= xScalar * canvasScaleAmount;
+            position.x *= canvasScaleAmount;
 
         if (yScalar > 0.0f)  //  Only apply the change if we will need to use the y axis for scaling.
-            position.y *= yScalar * canvasScaleAmount;
+            position.y *= canvasScaleAmount;
 
         m_rectTransform.anchoredPosition = position;
     }

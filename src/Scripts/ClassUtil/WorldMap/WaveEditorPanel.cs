@@ -226,6 +226,12 @@ public class WaveEditorPanel : UIControl
 			m_controlsEnabled = true;
 		}
 
+		if ( m_selectedSpawnPoint == -1 )
+		{
+			RedrawPanel();
+			return;
+		}
+
 		List<SpawnWave> newWaves = new List<SpawnWave>();
 		SpawnNight night = m_spawnNightArrays[m_selectedSpawnPoint][m_currentNightArrayIndex];
 		int loopIndex = Mathf.Min( night.m_waves.Count, countB );

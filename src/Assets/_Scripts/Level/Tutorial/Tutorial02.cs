@@ -286,6 +286,7 @@ public class Tutorial02 : MonoBehaviour, ILevelScript {
         m_cakeArrowUI.SetVisible(false);
         m_wallArrowUI.SetVisible(false);
         m_strawberryArrowUI.SetVisible(false);
+        m_incomingWavesArrowUI.SetVisible(false);
 
         //Make sure that the ReadyDefend button is very visible
         uiSystem.m_readyDefendButton.SetVisible(true);

@@ -8,7 +8,10 @@ public class AbilCleaverTower : AbilCommand
 		{
 			Player	player		= Player.Get();
 			AudioEngine.Play(player.m_errorSoundTowerActivation);
-			m_caster.FlashNoTargetIcon();
+			if ( m_caster )
+			{
+				m_caster.FlashNoTargetIcon();
+			}
 
 			CastCancel();
 			return;

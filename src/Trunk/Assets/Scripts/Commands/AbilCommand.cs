@@ -216,8 +216,6 @@ public class AbilCommand : Command
 		m_targetStructure	= uSystem.StructureUnitWithTag(castData.m_targetUnitTag);
 		m_targetPoint		= new FVector2( (FixedPoint)castData.m_targetPointX, (FixedPoint)castData.m_targetPointY );
 		
-		Player.Get().ModifyWorkers(-1);
-		
 		if ( !m_caster )
 		{
 			MonoBehaviour.print("ERROR Ability " + gameObject.name + " attempting to be cast from playback, but could not find caster unit.");
@@ -230,6 +228,8 @@ public class AbilCommand : Command
 			return;
 		}
 		
+		Player.Get().ModifyWorkers(-1);
+		
 		CastStart();
 	}
 	
@@ -237,7 +237,7 @@ public class AbilCommand : Command
 	
 	public void CastCancel()
 	{
-		if (m_animFlagOnCastStart != AnimParams.NONE)
+		if (m_caster && m_animFlagOnCastStart != AnimParams.NONE)
 		{
 			AnimationSystem.SetParamBool( m_caster.m_animator, m_animFlagOnCastStart, false );
 		}
@@ -257,8 +257,11 @@ public class AbilCommand : Command
 	public void CastComplete()
 	{
 		m_casting						= false;
-		m_caster.SetCastingAbility(false);
-		m_caster.UpdateStructureUIAbilityReadyState();
+		if ( m_caster )
+		{
+			m_caster.SetCastingAbility(false);
+			m_caster.UpdateStructureUIAbilityReadyState();
+		}
 		
 		GameSystem.Get().AbilityCastComplete(this);
 	}
