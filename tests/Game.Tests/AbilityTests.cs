@@ -4,7 +4,7 @@ using ProtoClasses;
 using UnityEngine;
 using Xunit;
 
-// Jobs 18 and 24: the towers' abilities, cast from their buttons, and the animations they drive.
+// The towers' abilities, cast from their buttons, and the animations they drive.
 public class AbilityTests
 {
 	// A creep that stands where it spawns.

@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 1 to 4: controls, value controls, lists and game strings, as the game's panels hold them.
+// Controls, value controls, lists and game strings, as the game's panels hold them.
 public class ControlsTests
 {
 	[Fact]

@@ -4,7 +4,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 11 to 15 and 21: the level's days and nights, its end, and what the player sees of them.
+// The level's days and nights, its end, and what the player sees of them.
 public class DayNightTests
 {
 	[Fact]

@@ -7,7 +7,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 7, 9, 10 and 23: the world map, the settings, the almanac and the debug panel.
+// The world map, the settings, the almanac and the debug panel.
 public class FrontEndTests
 {
 	static void Click(string line)

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// Jobs 19 and 20: the level scripts, and the tutorial panel they speak through.
+// The level scripts, and the tutorial panel they speak through.
 public class LevelScriptTests
 {
 	static TutorialPanel Panel()

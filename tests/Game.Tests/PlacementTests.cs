@@ -2,7 +2,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Jobs 16 and 17: placing structures, and the commands of a clicked structure.
+// Placing structures, and the commands of a clicked structure.
 public class PlacementTests
 {
 	static string Tooltip(int command)

@@ -8,7 +8,7 @@ using System.Threading;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Jobs 6 and 8: the splash screen's update and the map node's leaderboard, against the stand-in server on a free port.
+// The splash screen's update and the map node's leaderboard, against the stand-in server on a free port.
 public class ServicesTests : IDisposable
 {
 	static readonly string[] s_others = { "Ann|1000", "Bob|800", "Cid|700", "Dee|650", "Eve|550", "Fay|500", "Gus|450", "Hal|400", "Ivy|200" };

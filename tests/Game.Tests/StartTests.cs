@@ -3,7 +3,7 @@ using System.IO;
 using UnityEngine.SceneManagement;
 using Xunit;
 
-// Job 5: the boot reaches the splash screen, and Play goes where the run mode and the tutorial's progress say.
+// The boot reaches the splash screen, and Play goes where the run mode and the tutorial's progress say.
 public class StartTests
 {
 	[Fact]

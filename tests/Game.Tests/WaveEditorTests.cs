@@ -3,7 +3,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// Job 22: the wave editor edits a level's spawn data, pushes it back on close and dumps the XML the level reads.
+// The wave editor edits a level's spawn data, pushes it back on close and dumps the XML the level reads.
 public class WaveEditorTests : IDisposable
 {
 	// A dump replaces the copy that the next load reads: the shipped one is put back.
