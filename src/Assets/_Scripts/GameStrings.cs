@@ -139,15 +139,15 @@ public class GameStrings : MonoBehaviour
 				{
 					// Get the path of the data inside the markup <d=data.to.get.from.here/>
 
-					int rStart = 0;
-					int iStart = 0;
+					int markupEnd = 0;
+					int maxLength = 0;
 
 					for( int j = i + 3; j < gamestring.Length; j++ )
 					{
 						// Find where the the substring index stop
 						if( gamestring[ j ] == ',' )
 						{
-							iStart = Util.IntParseFast( gamestring[ j + 1 ].ToString() );
+							maxLength = Util.IntParseFast( gamestring[ j + 1 ].ToString() );
 						}
 
 						// Find where the the substring index stop
@@ -155,16 +155,16 @@ public class GameStrings : MonoBehaviour
 						{
 							if( gamestring.Substring( j, 2 ) == "/>" )
 							{
-								rStart = j;			
+								markupEnd = j;			
 
 								break;
 							}
 						}
 					}
 
-					int copyStopIndex = rStart;
+					int copyStopIndex = markupEnd;
 
-					if( iStart > 0 )
+					if( maxLength > 0 )
 					{
 						copyStopIndex -= 2;
 					}
@@ -173,13 +173,13 @@ public class GameStrings : MonoBehaviour
 					
 					string value = ValueFromVariablePath( pathString, obj, path );
 
-					if( iStart > 0 && iStart < value.Length )
+					if( maxLength > 0 && maxLength < value.Length )
 					{
-						value = value.Substring( 0, iStart );
+						value = value.Substring( 0, maxLength );
 					}
 
 					// Replace the markup with the value pulled from the path.
-					gamestring = gamestring.Substring( 0, i ) + value + gamestring.Substring( rStart + 2 );
+					gamestring = gamestring.Substring( 0, i ) + value + gamestring.Substring( markupEnd + 2 );
 
 					// Advance the parse index
 					i += value.Length - 1;

@@ -156,10 +156,10 @@ public class AlmanacPanel : UIControl
             obj.transform.SetParent(m_towerPanel.transform, true);
             obj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 
-            Vector2 reapuslionHack = m_creepListStartPosition.transform.localPosition;
-            reapuslionHack += new Vector2(m_creepListSpacing * iconIndex, 0);
+            Vector2 iconPosition = m_creepListStartPosition.transform.localPosition;
+            iconPosition += new Vector2(m_creepListSpacing * iconIndex, 0);
 
-            obj.transform.localPosition = reapuslionHack;
+            obj.transform.localPosition = iconPosition;
 
             SwarmPattern preferredCreepType = page.m_mostEffectiveAgainstList[i];
     

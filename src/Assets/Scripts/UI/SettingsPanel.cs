@@ -190,13 +190,13 @@ public class SettingsPanel : UIControl {
 	private void UpdateApplyButtonState() {
 		GameSystem gameSys = GameSystem.Get();
 
-		bool matchesCurrentSettings = 
+		bool settingsChanged = 
 				m_intendedFullscreen != Screen.fullScreen 
 			||	m_intendedResolution.width != Screen.width 
 			||	m_intendedResolution.height != Screen.height 
 			||  m_qualityIndex != gameSys.m_gameSettings.m_qualityLevel;
 
-		if(matchesCurrentSettings) {
+		if(settingsChanged) {
 			m_applyButton.SetEnabled(true);
 		} else {
 			m_applyButton.SetEnabled(false);

@@ -180,17 +180,17 @@ public class WaveEditorPanel : UIControl
 		}
 
 		// validate night number
-		int nightNumberA = Util.IntParseFast( m_nightEdit.GetText() );
-		int nightNumberB = Mathf.Clamp( nightNumberA, 1, m_nightIndexCount );
+		int enteredNight = Util.IntParseFast( m_nightEdit.GetText() );
+		int clampedNight = Mathf.Clamp( enteredNight, 1, m_nightIndexCount );
 		m_controlsEnabled = false;
-		if ( nightNumberA != nightNumberB )
+		if ( enteredNight != clampedNight )
 		{
-			m_nightEdit.SetText( nightNumberB );	// update text box to clamped value
+			m_nightEdit.SetText( clampedNight );	// update text box to clamped value
 		}
-		m_nightSlider.SetCurrentValue( nightNumberB );
+		m_nightSlider.SetCurrentValue( clampedNight );
 		m_controlsEnabled = true;
 
-		m_currentNightArrayIndex = nightNumberB-1;
+		m_currentNightArrayIndex = clampedNight-1;
 		RedrawPanel();
 	}
 
@@ -217,12 +217,12 @@ public class WaveEditorPanel : UIControl
 		}
 
 		// validate wave count
-		int countA = Util.IntParseFast( m_waveCountEdit.GetText() );
-		int countB = Mathf.Max( countA, 0 );
-		if ( countA != countB )
+		int enteredCount = Util.IntParseFast( m_waveCountEdit.GetText() );
+		int clampedCount = Mathf.Max( enteredCount, 0 );
+		if ( enteredCount != clampedCount )
 		{
 			m_controlsEnabled = false;
-			m_waveCountEdit.SetText( countB );	// update text box to clamped value
+			m_waveCountEdit.SetText( clampedCount );	// update text box to clamped value
 			m_controlsEnabled = true;
 		}
 
@@ -234,12 +234,12 @@ public class WaveEditorPanel : UIControl
 
 		List<SpawnWave> newWaves = new List<SpawnWave>();
 		SpawnNight night = m_spawnNightArrays[m_selectedSpawnPoint][m_currentNightArrayIndex];
-		int loopIndex = Mathf.Min( night.m_waves.Count, countB );
+		int loopIndex = Mathf.Min( night.m_waves.Count, clampedCount );
 		for ( int i = 0; i < loopIndex; i++ )
 		{
 			newWaves.Add( night.m_waves[i] );	// preserve old spawns where possible to maintain old data set
 		}
-		for ( int i = loopIndex; i < countB; i++ )
+		for ( int i = loopIndex; i < clampedCount; i++ )
 		{
 			newWaves.Add( new SpawnWave() );	// create new default spawns for the others
 		}
