@@ -146,9 +146,7 @@ public class DataQuerySystem : MonoBehaviour
 			yield return new WaitForSecondsRealtime( m_requestWaitTime );
 		}
 
-		string url = C_GET_BUILD;
-
-		BuildGet( url, outputFileName, SaveBuildFile );
+		BuildGet( C_GET_BUILD, outputFileName, SaveBuildFile );
 	}
 
 	private void SaveBuildFile( byte[] fileBytes, string fileName )
@@ -175,9 +173,7 @@ public class DataQuerySystem : MonoBehaviour
 
 		string ivBase64;
 		string encryptedXML = Util.Encrypt( GameConstants.C_DL_PW, GameConstants.C_DL_BASE_64_KEY, out ivBase64 );
-		string platform = string.Empty;
-
-		platform = "WIN";
+		string platform = "WIN";
 
 		WWWForm form = new WWWForm();
 		form.AddField( "buildTarget", debugOrRelease.ToString() );

@@ -74,7 +74,7 @@ public class SpawnPreviewPanel : UIControl {
 		m_waves.Clear();
 
 		for(int i = 0; i < m_creeps.Count; ++i) {
-			GameObject obj = Instantiate(m_spawnWavePrefab) as GameObject;
+			GameObject obj = Instantiate(m_spawnWavePrefab);
 			RectTransform objRect = obj.GetComponent<RectTransform>();
 			SpawnPreviewWave spawnWave = obj.GetComponent<SpawnPreviewWave>();
 

@@ -61,7 +61,7 @@ public class PathingLine : MonoBehaviour {
         m_grasshopperLineRenderers.Clear();
 
         for (int j = 0; j < vertLists.Count; j++) {
-            GameObject newGrasshopperLineGO = (GameObject)Instantiate(m_grasshopperLinePrefab);
+            GameObject newGrasshopperLineGO = Instantiate(m_grasshopperLinePrefab);
             newGrasshopperLineGO.name = "GrasshopperLine" + j;
             newGrasshopperLineGO.transform.SetParent(transform, false);
 

@@ -60,7 +60,7 @@ public class UILeaderboard : UIControl
 
             for (int i = 0; i < m_entryCount; ++i)
             {
-                GameObject entryObj = (GameObject)Instantiate(m_entryPrefab.gameObject);
+                GameObject entryObj = Instantiate(m_entryPrefab.gameObject);
                 entryObj.transform.SetParent(transform, true);
                 entryObj.transform.localScale = new Vector3(1.0f, 1.0f, 1.0f);
 

@@ -16,7 +16,7 @@ public class UIList : UIControl
 
         for (int i = 0; i < list.Count; ++i)
         {
-            GameObject listItemButtonObj = (GameObject)Instantiate(m_listButton.gameObject);
+            GameObject listItemButtonObj = Instantiate(m_listButton.gameObject);
             UIListItemButton listItemButton = listItemButtonObj.GetComponent<UIListItemButton>();
 
             listItemButton.SetText(list[i]);
