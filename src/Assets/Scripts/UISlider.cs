@@ -40,7 +40,7 @@ public class UISlider : UIControl
     //  Integers are sometimes more convenient than floats, so these functions exist.
     public int GetMinValue()
     {
-        return Mathf.FloorToInt(m_slider.minValue);;
+        return Mathf.FloorToInt(m_slider.minValue);
     }
 
     public float GetMinValueFloat()
